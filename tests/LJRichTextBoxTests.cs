@@ -28,13 +28,13 @@ namespace LJRichTextBox.Tests
             form.Dispose();
         }
 
-        /// <summary>True when every character of the span is bold and of the given colour.</summary>
-        bool Styled(int start, int length, Color color)
+        /// <summary>True when every character of the span is of the given colour, bold or not.</summary>
+        bool Styled(int start, int length, Color color, bool bold = true)
         {
             for (int i = start; i < start + length; i++)
             {
                 box.Select(i, 1);
-                if (!box.SelectionFont.Bold || box.SelectionColor.ToArgb() != color.ToArgb())
+                if (box.SelectionFont.Bold != bold || box.SelectionColor.ToArgb() != color.ToArgb())
                     return false;
             }
             return true;
@@ -43,13 +43,7 @@ namespace LJRichTextBox.Tests
         /// <summary>True when every character of the span is regular black.</summary>
         bool Plain(int start, int length)
         {
-            for (int i = start; i < start + length; i++)
-            {
-                box.Select(i, 1);
-                if (box.SelectionFont.Bold || box.SelectionColor.ToArgb() != Color.Black.ToArgb())
-                    return false;
-            }
-            return true;
+            return Styled(start, length, Color.Black, false);
         }
 
         /// <summary>Raises the context menu's ItemClicked for the named item, as a mouse click does.</summary>
