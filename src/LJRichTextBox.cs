@@ -111,8 +111,7 @@ namespace LJRichTextBox
             InitializeComponent();
 
             FontUnSelect = this.Font;
-            // Bold copy of the font at construction; later Font changes do not update FontSelect
-            // or FontUnSelect.
+            // Bold copy of the font; OnFontChanged renews both when Font changes later.
             FontSelect = new Font(this.Font, FontStyle.Bold);
             this.TextChanged += new EventHandler(TextChangedEx);
 
@@ -131,6 +130,12 @@ namespace LJRichTextBox
             DetectUrls = false;
         }
 
+        protected override void OnFontChanged(EventArgs e)
+        {
+            base.OnFontChanged(e);
+            FontUnSelect = this.Font;
+            FontSelect = new Font(this.Font, FontStyle.Bold);
+        }
 
 
         private void TextChangedEx(object sender, EventArgs e)

@@ -74,6 +74,19 @@ namespace LJRichTextBox.Tests
         }
 
         [Fact]
+        public void HighlightingKeepsAFontSetAfterConstruction()
+        {
+            box.Font = new Font(box.Font.FontFamily, 14f);
+            box.Text = "a {-Page.Url-}";
+
+            Assert.True(Styled(2, 12, Color.Green));
+            box.Select(0, 1);
+            Assert.Equal(14f, box.SelectionFont.Size);
+            box.Select(2, 1);
+            Assert.Equal(14f, box.SelectionFont.Size);
+        }
+
+        [Fact]
         public void CustomPatternReplacesTheDefault()
         {
             box.AutoHighLightText = @"\[\w+\]";
