@@ -117,7 +117,7 @@ namespace LJRichTextBox
 
             // ContextMenuStrip is assigned inside InitializeComponent, so this subscription must
             // stay after that call or it hits null.
-            this.ContextMenuStrip.ItemClicked += new ToolStripItemClickedEventHandler(ContextMenuStripClikEx);
+            this.ContextMenuStrip.ItemClicked += new ToolStripItemClickedEventHandler(ContextMenuStripClickEx);
 
             //设置文本框不需要换行
             this.Multiline = false;
@@ -202,7 +202,7 @@ namespace LJRichTextBox
         /// Dispatch is by item Name, so renaming a menu item silently disables its action;
         /// placeholder items fall through here and use their own Click handlers.
         /// </summary>
-        private void ContextMenuStripClikEx(object sender, ToolStripItemClickedEventArgs e)
+        private void ContextMenuStripClickEx(object sender, ToolStripItemClickedEventArgs e)
         {
             ToolStripItem item = e.ClickedItem;
             switch (item.Name)
