@@ -186,8 +186,7 @@ namespace LJRichTextBox
 
                     while (match.Success)
                     {
-                        string str = match.Value;
-                        this.Select(match.Index, str.Length);
+                        this.Select(match.Index, match.Length);
                         this.SelectionFont = FontSelect;
                         this.SelectionColor = Color.Green;
                         match = match.NextMatch();
@@ -204,8 +203,7 @@ namespace LJRichTextBox
         /// </summary>
         private void ContextMenuStripClickEx(object sender, ToolStripItemClickedEventArgs e)
         {
-            ToolStripItem item = e.ClickedItem;
-            switch (item.Name)
+            switch (e.ClickedItem.Name)
             {
                 case "menuItemUndo":
                     this.Undo();
