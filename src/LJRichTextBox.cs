@@ -149,15 +149,15 @@ namespace LJRichTextBox
                 // Keeps only the concatenated matches, e.g. pattern \d turns "a1b2" into "12".
                 var match = Regex.Match(this.Text, RegexValidateText);
 
-                string reg = string.Empty;
+                string filtered = string.Empty;
                 while (match.Success)
                 {
-                    reg += match.Value;
+                    filtered += match.Value;
                     match = match.NextMatch();
                 }
                 // Assigning Text raises TextChanged again, so this handler re-enters with the
                 // filtered text.
-                this.Text = reg;
+                this.Text = filtered;
                 this.Select(selStart, 0);
 
             }
