@@ -603,9 +603,9 @@ namespace LJRichTextBox
             IntPtr hdc = NativeMethods.GetWindowDC(this.Handle);
             IntPtr hTheme = NativeMethods.OpenThemeData(this.Handle, "EDIT");
 
-            // Zero means success; part 1 and state 1 must match the part drawn in WmNcpaint so the
-            // reserved and painted borders agree.
-            if (NativeMethods.GetThemeBackgroundContentRect(hTheme, hdc, 1, 1, ref inRect, out outRect) == 0)
+            // Zero means success; part 1 must match the part drawn in WmNcpaint so the reserved and
+            // painted borders agree.
+            if (NativeMethods.GetThemeBackgroundContentRect(hTheme, hdc, 1, NativeMethods.ETS_NORMAL, ref inRect, out outRect) == 0)
             {
                 outRect.Inflate(-1, -1);
                 // Stores each side's border width, e.g. inRect (0,0,280,21) and inflated outRect
@@ -644,7 +644,7 @@ namespace LJRichTextBox
 
             int stateId;
 
-            int borderStyle = 1;
+            int partId = 1;
             if (this.Enabled == true)
             {
                 if (this.ReadOnly == true)
@@ -684,12 +684,12 @@ namespace LJRichTextBox
             IntPtr hTheme = NativeMethods.OpenThemeData(this.Handle, "EDIT");
 
             // Transparent theme parts need the parent's background painted underneath first.
-            if (NativeMethods.IsThemeBackgroundPartiallyTransparent(hTheme, 1, 1) != 0)
+            if (NativeMethods.IsThemeBackgroundPartiallyTransparent(hTheme, partId, NativeMethods.ETS_NORMAL) != 0)
             {
                 NativeMethods.DrawThemeParentBackground(this.Handle, hdc, ref outRect);
             }
 
-            NativeMethods.DrawThemeBackground(hTheme, hdc, borderStyle, stateId, ref outRect, IntPtr.Zero);
+            NativeMethods.DrawThemeBackground(hTheme, hdc, partId, stateId, ref outRect, IntPtr.Zero);
             NativeMethods.CloseThemeData(hTheme);
 
             NativeMethods.ReleaseDC(this.Handle, hdc);
